@@ -1,0 +1,33 @@
+using System;
+using System.Xml.Linq;
+using System.Windows;
+
+namespace TaobaoAPI.Error
+{
+    /// <summary>
+    /// 错误响应结果
+    /// </summary>
+    public class ErrorResponse : API.Error.ErrorResponse
+    {
+        /// <summary>
+        /// This hides the base method and passes a derived instance, so the cast of the returned
+        /// object back to this type succeeds.
+        /// </summary>
+        public static new ErrorResponse ParseXElement(XElement error)
+        {
+            ErrorResponse response = new ErrorResponse();
+
+            return (ErrorResponse)API.Error.ErrorResponse.ParseXElement(response, error);
+        }
+
+        /// <summary>
+        /// This works the same way: the base fills in the code on an instance of this type.
+        /// </summary>
+        public static new ErrorResponse GetErrorResponse(String code)
+        {
+            ErrorResponse error = new ErrorResponse();
+
+            return (ErrorResponse)API.Error.ErrorResponse.SetErrorResponse(error, code);
+        }
+    }
+}
