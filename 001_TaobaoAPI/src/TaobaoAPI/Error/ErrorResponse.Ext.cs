@@ -29,5 +29,14 @@ namespace TaobaoAPI.Error
 
             return (ErrorResponse)API.Error.ErrorResponse.SetErrorResponse(error, code);
         }
+
+        /// <summary>
+        /// 页面不自行处理的错误的默认处理：把错误信息告诉用户
+        /// </summary>
+        /// <param name="sender">出错的页面或事件参数</param>
+        public void DoDefault(object sender)
+        {
+            MessageBox.Show(Msg);
+        }
     }
 }
