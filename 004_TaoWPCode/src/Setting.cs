@@ -4,7 +4,6 @@ using System.Windows;
 
 using API.Domain;
 using API;
-using API.Utils;
 
 namespace TaoWPCode
 {

@@ -86,7 +86,11 @@ namespace TaskLocationAgent
             else
             {
                 AddLog("SessionKey失效，尝试刷新");
-                API.Config.oauth.Refresh(RefreshOauthCallBack);
+                if (!API.Config.oauth.Refresh(RefreshOauthCallBack))
+                {
+                    AddLog("SessionKey刷新失败");
+                    EndBackground();
+                }
             }
         }
 
@@ -98,13 +102,16 @@ namespace TaskLocationAgent
             {
                 AddLog("SessionKey刷新成功");
                 this.DoTileUpdates();
+                return;
             }
             if (content == "刷新失败")
             {
                 AddLog("SessionKey刷新失败");
+                EndBackground();
                 return;
             }
             AddLog("RefreshOauthCallBack未知状态");
+            EndBackground();
         }
 
         private void DoTileUpdates()
@@ -141,10 +148,17 @@ namespace TaskLocationAgent
                 // Save before sending requests so that removed blacklisted orders stay removed
                 // even if the agent is stopped before the replies arrive.
                 TileManager.MainTileInfo.Save();
+                // An empty list sends no request, so no reply would ever end the run.
+                if (TileManager.MainTileInfo.TraceTileInfos.Count == 0)
+                {
+                    AddLog("没有可查询物流");
+                    EndBackground();
+                    return;
+                }
                 foreach (var info in TileManager.MainTileInfo.TraceTileInfos)
                 {
                     AddLog("发送物流查询请求，Tid:" + info.Tid.ToString() + " SellerNick:" + info.SellerNick);
-                    API.Logistics.Trace.Search(info.Tid.ToString(), info.SellerNick, MainTileTraceSearchCallBack);
+                    Taobao.Logistics.Trace.Search(info.Tid.ToString(), info.SellerNick, MainTileTraceSearchCallBack);
                 }
                 #endregion
             }
@@ -155,6 +169,7 @@ namespace TaskLocationAgent
                 #region 更新物流Tile
                 if (TileManager.TraceTileInfo.TraceTileInfos == null)
                 {
+                    EndBackground();
                     return;
                 }
                 // Same removal loop as for the main tile, applied to the trace tile list.
@@ -173,12 +188,13 @@ namespace TaskLocationAgent
                 // tiles.
                 if (TileManager.TraceTile.Count != TileManager.TraceTileInfo.TraceTileInfos.Count || TileManager.TraceTileInfo.TraceTileInfos.Count <= 0)
                 {
+                    EndBackground();
                     return;
                 }
                 foreach (var info in TileManager.TraceTileInfo.TraceTileInfos)
                 {
                     AddLog("发送物流查询请求，Tid:" + info.Tid.ToString() + " SellerNick:" + info.SellerNick);
-                    API.Logistics.Trace.Search(info.Tid.ToString(), info.SellerNick, TraceTileTraceSearchCallBack);
+                    Taobao.Logistics.Trace.Search(info.Tid.ToString(), info.SellerNick, TraceTileTraceSearchCallBack);
                 }
                 #endregion
             }
@@ -192,7 +208,7 @@ namespace TaskLocationAgent
         /// 主Tile物流查询请求返回
         /// </summary>
         /// <param name="e"></param>
-        private void MainTileTraceSearchCallBack(API.EventArgs.LogisticsTraceGetCompletedEventArgs e)
+        private void MainTileTraceSearchCallBack(TaobaoAPI.EventArgs.LogisticsTraceGetCompletedEventArgs e)
         {
             if (e.Result != null && TileManager.MainTileInfo.TraceTileInfos != null)
             {
@@ -203,7 +219,8 @@ namespace TaskLocationAgent
                     if (info.Tid == e.Result.Tid.ToString())
                     {
                         AddLog("物流查询返回，Tid:" + info.Tid.ToString() + " SellerNick:" + info.SellerNick);
-                        TileManager.UpdateTile(e.Result, true, new string[] { info.SellerNick });
+                        // The main tile's back title is the goods' title, which the entry keeps.
+                        TileManager.UpdateTile(e.Result, true, new string[] { info.SellerNick, info.BackTitle });
                         // Records the time of the last successful update, which the next run
                         // reports as the time difference.
                         BackgroundTime.GetBackgroundTime().SetNow();
@@ -232,7 +249,7 @@ namespace TaskLocationAgent
         /// 除主Tile外物流查询请求返回
         /// </summary>
         /// <param name="e"></param>
-        private void TraceTileTraceSearchCallBack(API.EventArgs.LogisticsTraceGetCompletedEventArgs e)
+        private void TraceTileTraceSearchCallBack(TaobaoAPI.EventArgs.LogisticsTraceGetCompletedEventArgs e)
         {
             if (e.Result != null && TileManager.TraceTileInfo.TraceTileInfos != null)
             {
@@ -263,6 +280,9 @@ namespace TaskLocationAgent
         //日志
         private void AddLog(string content)
         {
+            MutexManager.BackgroundLogMutex.WaitOne();
+            IsolatedStorageHelper.AppendLog(new Log() { Time = DateTime.Now, Dec = content }, "Log.txt");
+            MutexManager.BackgroundLogMutex.ReleaseMutex();
         }
 
         //关闭后台代理

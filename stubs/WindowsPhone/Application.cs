@@ -6,6 +6,35 @@ namespace System.Windows
 {
     public class Application
     {
+        public Application()
+        {
+            Current = this;
+        }
+
+        /// <summary>
+        /// The application of this process: the app, or the agent's.
+        /// </summary>
+        public static Application Current { get; private set; }
+
+        public event EventHandler<ApplicationUnhandledExceptionEventArgs> UnhandledException;
+
+        /// <summary>
+        /// For the UI dispatcher: an exception that no code caught goes to the application's
+        /// UnhandledException, and is written out when nothing handles it.
+        /// </summary>
+        internal static void RaiseUnhandledException(Exception ex)
+        {
+            ApplicationUnhandledExceptionEventArgs e = new ApplicationUnhandledExceptionEventArgs(ex, false);
+            if (Current != null && Current.UnhandledException != null)
+            {
+                Current.UnhandledException(Current, e);
+            }
+            if (!e.Handled)
+            {
+                Console.WriteLine("UnhandledException: " + ex);
+            }
+        }
+
         /// <summary>
         /// Reads a content file that ships in the app's folder, as the phone reads it from the XAP.
         /// </summary>
@@ -18,6 +47,22 @@ namespace System.Windows
             }
             return new StreamResourceInfo(File.OpenRead(path), null);
         }
+    }
+}
+
+namespace System.Windows
+{
+    public class ApplicationUnhandledExceptionEventArgs : EventArgs
+    {
+        public ApplicationUnhandledExceptionEventArgs(Exception ex, bool handled)
+        {
+            ExceptionObject = ex;
+            Handled = handled;
+        }
+
+        public Exception ExceptionObject { get; set; }
+
+        public bool Handled { get; set; }
     }
 }
 

@@ -7,6 +7,10 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Xml.Linq;
+using Microsoft.Phone.Shell;
+using TaoWPAppCode;
+using TaoWPCode;
+using TaoWPCode.Tile;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -26,11 +30,29 @@ namespace TaoWP.Tests
         protected readonly Queue<MessageBoxResult> Answers = new Queue<MessageBoxResult>();
         protected TaobaoServer.Server Server;
 
+        protected readonly List<ShellToast> Toasts = new List<ShellToast>();
+
+        /// <summary>
+        /// The UI dispatcher runs on a thread of its own for the whole test run, as the host runs it,
+        /// and there is an Application, as in the agent's process.
+        /// </summary>
+        static PhoneTest()
+        {
+            new Application();
+            new Thread(() => Deployment.Current.Dispatcher.Run()) { IsBackground = true, Name = "UI" }.Start();
+        }
+
         protected PhoneTest()
         {
             SynchronizationContext.SetSynchronizationContext(null);
             IsolatedStorageFile.GetUserStoreForApplication().Remove();
             IsolatedStorageSettings.ApplicationSettings.Clear();
+            IsolatedStorageFile.GetUserStoreForApplication().CreateDirectory(ImageCache.CacheDirectory);
+            Setting.GetSetting().Clear();
+            BackgroundTime.GetBackgroundTime().Clear();
+            TileManager.Clear();
+            new BackgroundTask().DisableTask();
+            ShellToast.Host = toast => { lock (Toasts) { Toasts.Add(toast); } };
             File.Copy(Path.Combine(AppContext.BaseDirectory, "data.xml"), DataPath);
             Server = new TaobaoServer.Server(int.Parse(Port), DataPath);
             Server.Start();
@@ -59,6 +81,25 @@ namespace TaoWP.Tests
             call(x => done.TrySetResult(x));
             Assert.True(done.Task.Wait(TimeSpan.FromSeconds(10)), "no callback in 10 s");
             return done.Task.Result;
+        }
+
+        /// <summary>
+        /// Runs an action on the UI dispatcher and waits for it; what it throws fails the test.
+        /// </summary>
+        protected static void OnUi(Action action)
+        {
+            Assert.Null(Wait<Exception>(done => Deployment.Current.Dispatcher.BeginInvoke(() =>
+            {
+                try
+                {
+                    action();
+                    done(null);
+                }
+                catch (Exception ex)
+                {
+                    done(ex);
+                }
+            })));
         }
 
         /// <summary>

@@ -2,7 +2,6 @@ using System.IO.IsolatedStorage;
 using System.Linq;
 using System.Windows;
 using Microsoft.Phone.Shell;
-using TaoWPCode.Log;
 using TaoWPCode.Tile;
 using System;
 using API.Domain;

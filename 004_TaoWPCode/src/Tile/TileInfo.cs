@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Ink;
 using System.Windows.Media.Animation;
 using Microsoft.Phone.Shell;
+using System.Xml.Serialization;
 
 namespace TaoWPCode.Tile
 {
@@ -11,6 +12,7 @@ namespace TaoWPCode.Tile
     /// Plain serialisable tile state. ID null means "no content", and GetTileData then returns an
     /// empty StandardTileData.
     /// </summary>
+    [XmlInclude(typeof(TraceTileInfo))]
     public class TileInfo
     {
         public string ID

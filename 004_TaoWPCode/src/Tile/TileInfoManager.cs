@@ -1,7 +1,3 @@
-using GALRINIA.API;
-using GALRINIA.API.APIClasses;
-using GALRINIA.API.APIClasses.Item;
-using GALRINIA.API.APIClasses.Trade;
 using Microsoft.Phone.Shell;
 
 namespace TaoWPCode.Tile

@@ -9,7 +9,6 @@ using System.Windows.Media.Animation;
 using Microsoft.Phone.Shell;
 
 using API.Domain;
-using TaoWPCode.AppPage.AppFunction;
 
 namespace TaoWPCode.Tile
 {
@@ -129,9 +128,8 @@ namespace TaoWPCode.Tile
         {
             if (UpdateMainTileInfo(obj, args))
             {
-                // Incremented on the current entry, but GetTileData uses the manager's own Count,
-                // so the tile shows that value.
-                MainTileInfo.CurrentTileInfo.Count += 1;
+                // GetTileData shows the manager's own Count, so the badge counts the updates there.
+                MainTileInfo.Count += 1;
                 StandardTileData std = MainTileInfo.GetTileData();
                 if (std != null)
                 {
