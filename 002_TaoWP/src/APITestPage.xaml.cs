@@ -4,12 +4,9 @@ using System.Windows.Controls;
 using Microsoft.Phone.Controls;
 using Microsoft.Phone.Shell;
 using API;
-using API.Net;
 using API.Domain;
 using API.Request;
 using TaoWPCode;
-using API.Response;
-using TaobaoAPI.Config;
 using API.EventArgs;
 
 namespace TaoWP

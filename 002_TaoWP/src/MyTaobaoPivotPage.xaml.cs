@@ -42,7 +42,7 @@ namespace TaoWP
             {
                 FieldsList fieldsList = new FieldsList("seller_nick, tid,created, payment,post_fee, orders.title, orders.pic_path, orders.price, orders.num, orders.status, orders.sku_properties_name");
                 // Fetches page 1, with the count taken from the user's setting.
-                Trades.Bought.Get(fieldsList, 1, TaoWPCode.Setting.GetSetting().TradeNumber,null, TradesBoughtDownloadCompleted);
+                Taobao.Trades.Bought.Get(fieldsList, 1, TaoWPCode.Setting.GetSetting().TradeNumber,null, TradesBoughtDownloadCompleted);
             }
             else
             {

@@ -8,7 +8,6 @@ using System.IO;
 using System.IO.IsolatedStorage;
 using TaoWPCode;
 using API;
-using API.Net;
 using API.EventArgs;
 using API.Domain;
 using API.Request;

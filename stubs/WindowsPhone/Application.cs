@@ -1,6 +1,12 @@
 // Stand-in for Silverlight's System.Windows.Application: see README.md.
+using System.Collections;
+using System.Collections.Generic;
 using System.IO;
+using System.Runtime.CompilerServices;
+using System.Windows.Interop;
 using System.Windows.Resources;
+
+[assembly: InternalsVisibleTo("PhoneHost")]
 
 namespace System.Windows
 {
@@ -9,6 +15,25 @@ namespace System.Windows
         public Application()
         {
             Current = this;
+            Host = new SilverlightHost();
+            ApplicationLifetimeObjects = new List<object>();
+        }
+
+        public UIElement RootVisual { get; set; }
+
+        public SilverlightHost Host { get; private set; }
+
+        /// <summary>
+        /// The objects that App.xaml gives the application, such as the PhoneApplicationService.
+        /// </summary>
+        public IList ApplicationLifetimeObjects { get; private set; }
+
+        /// <summary>
+        /// Reads the XAML that "/Assembly;component/Name.xaml" names onto the component.
+        /// </summary>
+        public static void LoadComponent(object component, Uri resourceLocator)
+        {
+            XamlLoader.Load(component, resourceLocator);
         }
 
         /// <summary>
@@ -63,6 +88,24 @@ namespace System.Windows
         public Exception ExceptionObject { get; set; }
 
         public bool Handled { get; set; }
+    }
+}
+
+namespace System.Windows.Interop
+{
+    public class SilverlightHost
+    {
+        public SilverlightHost()
+        {
+            Settings = new Settings();
+        }
+
+        public Settings Settings { get; private set; }
+    }
+
+    public class Settings
+    {
+        public bool EnableFrameRateCounter { get; set; }
     }
 }
 

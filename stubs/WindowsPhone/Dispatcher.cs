@@ -51,3 +51,36 @@ namespace System.Windows.Threading
         }
     }
 }
+
+namespace System.Windows.Threading
+{
+    /// <summary>
+    /// Ticks on the UI dispatcher every Interval while started.
+    /// </summary>
+    public class DispatcherTimer
+    {
+        private Timer timer;
+
+        public event EventHandler Tick;
+
+        public TimeSpan Interval { get; set; }
+
+        public void Start()
+        {
+            Stop();
+            timer = new Timer(x => Deployment.Current.Dispatcher.BeginInvoke(() =>
+            {
+                if (timer != null && Tick != null) Tick(this, EventArgs.Empty);
+            }), null, Interval, Interval);
+        }
+
+        public void Stop()
+        {
+            if (timer != null)
+            {
+                timer.Dispose();
+                timer = null;
+            }
+        }
+    }
+}

@@ -47,6 +47,11 @@ namespace Microsoft.Phone.Scheduler
         /// </summary>
         public static Action<ScheduledTask> Launch;
 
+        public static IEnumerable<T> GetActions<T>() where T : ScheduledAction
+        {
+            lock (actions) { return actions.OfType<T>().ToList(); }
+        }
+
         public static ScheduledAction Find(string name)
         {
             lock (actions) { return actions.FirstOrDefault(x => x.Name == name); }

@@ -7,7 +7,9 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Xml.Linq;
+using Microsoft.Phone.Controls;
 using Microsoft.Phone.Shell;
+using PhoneHost;
 using TaoWPAppCode;
 using TaoWPCode;
 using TaoWPCode.Tile;
@@ -29,8 +31,11 @@ namespace TaoWP.Tests
         protected readonly List<string> Messages = new List<string>();
         protected readonly Queue<MessageBoxResult> Answers = new Queue<MessageBoxResult>();
         protected TaobaoServer.Server Server;
+        protected Host Phone;
+        protected readonly StringWriter Screen = new StringWriter();
 
         protected readonly List<ShellToast> Toasts = new List<ShellToast>();
+        private static readonly Thread ui;
 
         /// <summary>
         /// The UI dispatcher runs on a thread of its own for the whole test run, as the host runs it,
@@ -39,13 +44,26 @@ namespace TaoWP.Tests
         static PhoneTest()
         {
             new Application();
-            new Thread(() => Deployment.Current.Dispatcher.Run()) { IsBackground = true, Name = "UI" }.Start();
+            ui = new Thread(() => Deployment.Current.Dispatcher.Run()) { IsBackground = true, Name = "UI" };
+            ui.Start();
         }
 
         protected PhoneTest()
         {
             SynchronizationContext.SetSynchronizationContext(null);
-            IsolatedStorageFile.GetUserStoreForApplication().Remove();
+            // The last test's picture downloads may still be writing; removal waits for them.
+            for (int i = 0; ; i++)
+            {
+                try
+                {
+                    IsolatedStorageFile.GetUserStoreForApplication().Remove();
+                    break;
+                }
+                catch (IsolatedStorageException) when (i < 40)
+                {
+                    Thread.Sleep(50);
+                }
+            }
             IsolatedStorageSettings.ApplicationSettings.Clear();
             IsolatedStorageFile.GetUserStoreForApplication().CreateDirectory(ImageCache.CacheDirectory);
             Setting.GetSetting().Clear();
@@ -56,14 +74,16 @@ namespace TaoWP.Tests
             File.Copy(Path.Combine(AppContext.BaseDirectory, "data.xml"), DataPath);
             Server = new TaobaoServer.Server(int.Parse(Port), DataPath);
             Server.Start();
-            MessageBox.Host = (text, caption, button) =>
+            MessageBox.Host = RecordMessage;
+        }
+
+        private MessageBoxResult RecordMessage(string text, string caption, MessageBoxButton button)
+        {
+            lock (Messages)
             {
-                lock (Messages)
-                {
-                    Messages.Add(text);
-                    return Answers.Count > 0 ? Answers.Dequeue() : MessageBoxResult.OK;
-                }
-            };
+                Messages.Add(text);
+                return Answers.Count > 0 ? Answers.Dequeue() : MessageBoxResult.OK;
+            }
         }
 
         public virtual void Dispose()
@@ -84,10 +104,16 @@ namespace TaoWP.Tests
         }
 
         /// <summary>
-        /// Runs an action on the UI dispatcher and waits for it; what it throws fails the test.
+        /// Runs an action on the UI dispatcher (at once when already there) and waits for it; what
+        /// it throws fails the test.
         /// </summary>
         protected static void OnUi(Action action)
         {
+            if (Thread.CurrentThread == ui)
+            {
+                action();
+                return;
+            }
             Assert.Null(Wait<Exception>(done => Deployment.Current.Dispatcher.BeginInvoke(() =>
             {
                 try
@@ -100,6 +126,61 @@ namespace TaoWP.Tests
                     done(ex);
                 }
             })));
+        }
+
+        /// <summary>
+        /// Runs a function on the UI dispatcher and gives back its value.
+        /// </summary>
+        protected static T OnUi<T>(Func<T> function)
+        {
+            T value = default(T);
+            OnUi(() => { value = function(); });
+            return value;
+        }
+
+        /// <summary>
+        /// Waits (10 s at most) until the condition, looked at on the UI dispatcher, holds.
+        /// </summary>
+        protected void WaitFor(Func<bool> condition)
+        {
+            for (int i = 0; i < 200 && !OnUi(condition); i++)
+            {
+                Thread.Sleep(50);
+            }
+            Assert.True(OnUi(condition), "the condition did not come about in 10 s; the phone printed:\n" + Screen + "\nmessage boxes:\n" + string.Join("\n", Messages));
+        }
+
+        /// <summary>
+        /// Starts the app in the phone host, as the phone does, with its message boxes recorded here.
+        /// </summary>
+        protected void StartApp()
+        {
+            Phone = new Host(TextWriter.Synchronized(Screen));
+            Phone.Start();
+            MessageBox.Host = RecordMessage;
+            WaitFor(() => Page != null);
+        }
+
+        /// <summary>
+        /// A user action in the phone host; it returns once the action has run.
+        /// </summary>
+        protected void Do(string action)
+        {
+            Phone.Execute(action);
+            OnUi(() => { });
+        }
+
+        /// <summary>
+        /// The page shown; read it on the UI dispatcher.
+        /// </summary>
+        protected PhoneApplicationPage Page
+        {
+            get { return Phone.Frame != null ? Phone.Frame.Content as PhoneApplicationPage : null; }
+        }
+
+        protected T Find<T>(string name)
+        {
+            return OnUi(() => (T)Page.FindName(name));
         }
 
         /// <summary>

@@ -263,8 +263,8 @@ namespace TaoWP.ViewModel
                 }
             }
             // Compares with the converted label, as in the order view model, and unknown or null
-            // codes become "未知状态". Both TraceToViewModel and TradeToViewModel set Status, so
-            // whichever runs last decides the label.
+            // codes become "未知状态". TradeToViewModel sets it from the first order; the trail's
+            // own status goes to TraceStatus.
             set
             {
                 if (status == ChangeStatus(value))
@@ -603,7 +603,7 @@ namespace TaoWP.ViewModel
         {
             CompanyName = trace.CompanyName;
             OutSid = trace.OutSid;
-            Status = trace.Status;
+            TraceStatus = trace.Status;
             // The steps go into a new collection that is assigned once. LatestStepInfo is then
             // taken from the complete list, and only one change is raised.
             PanoramaPageStepInfos stepInfoList = new PanoramaPageStepInfos();

@@ -31,12 +31,12 @@ namespace TaobaoAPI.Error
         }
 
         /// <summary>
-        /// 页面不自行处理的错误的默认处理：把错误信息告诉用户
+        /// 页面不自行处理的错误的默认处理：把错误信息（有子错误信息时连同子错误信息）告诉用户
         /// </summary>
         /// <param name="sender">出错的页面或事件参数</param>
         public void DoDefault(object sender)
         {
-            MessageBox.Show(Msg);
+            MessageBox.Show(SubMsg != null ? Msg + "：" + SubMsg : Msg);
         }
     }
 }

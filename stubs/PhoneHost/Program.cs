@@ -1,0 +1,26 @@
+// Stand-in for the phone itself: runs the app in Host, one user action a line on standard input.
+using System;
+using System.Threading;
+using System.Windows;
+
+namespace PhoneHost
+{
+    public static class Program
+    {
+        public static void Main(string[] args)
+        {
+            Host host = new Host(Console.Out);
+            host.Start();
+            new Thread(() =>
+            {
+                string line;
+                while (!host.Closed && (line = Console.ReadLine()) != null)
+                {
+                    host.Execute(line);
+                }
+                Environment.Exit(0);
+            }) { IsBackground = true }.Start();
+            Deployment.Current.Dispatcher.Run();
+        }
+    }
+}
