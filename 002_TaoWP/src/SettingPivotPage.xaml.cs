@@ -104,7 +104,7 @@ namespace TaoWP
         {
             if (MessageBox.Show("确定清楚图片缓存?", "TaoWP", MessageBoxButton.OKCancel) == MessageBoxResult.OK)
             {
-                IsolatedStorageHelper.Delete("CachedImages\\");
+                IsolatedStorageHelper.Delete(ImageCache.CacheDirectory + "/");
             }
         }
 

@@ -9,6 +9,7 @@ using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
@@ -23,6 +24,7 @@ namespace PhoneHost
     {
         private readonly TextWriter output;
         private readonly BlockingCollection<MessageBoxResult> answers = new BlockingCollection<MessageBoxResult>();
+        private readonly ManualResetEventSlim asking = new ManualResetEventSlim();
         private readonly XElement manifest = XElement.Load(Path.Combine(AppContext.BaseDirectory, "Properties", "WMAppManifest.xml"));
         private readonly string appAssembly;
 
@@ -45,31 +47,43 @@ namespace PhoneHost
         }
 
         /// <summary>
-        /// On the UI dispatcher: the app's Application class, Launching, then its frame to the start page.
+        /// Starts the app from its own tile.
         /// </summary>
         public void Start()
         {
             MessageBox.Host = ShowMessage;
             ShellToast.Host = toast => Print("toast: " + toast.Title + " " + toast.Content + " -> " + toast.NavigationUri);
             ScheduledActionService.Launch = task => RunAgent();
-            Deployment.Current.Dispatcher.BeginInvoke(() =>
-            {
-                Assembly app = Assembly.Load(appAssembly);
-                Activator.CreateInstance(app.GetTypes().First(x => typeof(Application).IsAssignableFrom(x)));
-                Application.Current.UnhandledException += (sender, e) =>
-                {
-                    Print("unhandled exception: " + e.ExceptionObject);
-                    e.Handled = true;
-                };
-                Frame = PhoneApplicationFrame.Current;
-                Frame.Navigated += (sender, e) => Print("navigated: " + e.Uri);
-                PhoneApplicationService.Current.RaiseLaunching();
-                Frame.Navigate(new Uri(StartPage, UriKind.Relative));
-            });
+            Deployment.Current.Dispatcher.BeginInvoke(() => Launch(StartPage));
         }
 
         /// <summary>
-        /// One user action; all but the answers to a message box and the agent run on the UI dispatcher.
+        /// As the phone starts an app from a tile or a toast: the app that runs closes, then a new one
+        /// (its Application class, Launching) opens the address as its first page.
+        /// </summary>
+        private void Launch(string address)
+        {
+            if (Frame != null && !Closed)
+            {
+                Close();
+            }
+            Closed = false;
+            Assembly app = Assembly.Load(appAssembly);
+            Activator.CreateInstance(app.GetTypes().First(x => typeof(Application).IsAssignableFrom(x)));
+            Application.Current.UnhandledException += (sender, e) =>
+            {
+                Print("unhandled exception: " + e.ExceptionObject);
+                e.Handled = true;
+            };
+            Frame = PhoneApplicationFrame.Current;
+            Frame.Navigated += (sender, e) => Print("navigated: " + e.Uri);
+            PhoneApplicationService.Current.RaiseLaunching();
+            Frame.Navigate(new Uri(address, UriKind.Relative));
+        }
+
+        /// <summary>
+        /// One user action; all but the answers to a message box and the agent run on the UI dispatcher,
+        /// and the next action comes after what this one set going there (network replies aside).
         /// </summary>
         public void Execute(string line)
         {
@@ -78,19 +92,19 @@ namespace PhoneHost
             switch (words[0])
             {
                 case "ok":
-                    answers.Add(MessageBoxResult.OK);
-                    return;
                 case "cancel":
-                    answers.Add(MessageBoxResult.Cancel);
+                    asking.Reset();
+                    answers.Add(words[0] == "ok" ? MessageBoxResult.OK : MessageBoxResult.Cancel);
                     return;
                 case "agent":
+                    Flush(() => { });
                     RunAgent();
                     return;
                 case "quit":
-                    Deployment.Current.Dispatcher.BeginInvoke(Close);
+                    Flush(() => { if (!Closed) Close(); });
                     return;
             }
-            Deployment.Current.Dispatcher.BeginInvoke(() =>
+            Flush(() =>
             {
                 try
                 {
@@ -101,11 +115,18 @@ namespace PhoneHost
                     Print("can't do: " + line);
                 }
             });
+            Flush(() => { });
+            Flush(() => { });
         }
 
         private void Perform(string[] words)
         {
             PhoneApplicationPage page = Frame.Content as PhoneApplicationPage;
+            if (Closed && words[0] != "tiles" && words[0] != "tile" && words[0] != "open")
+            {
+                Print("the app is closed: tile N or open URI starts it");
+                return;
+            }
             switch (words[0])
             {
                 case "show":
@@ -137,15 +158,36 @@ namespace PhoneHost
                     break;
                 case "tile":
                     string address = ShellTile.ActiveTiles.ElementAt(int.Parse(words[1])).NavigationUri.ToString();
-                    Frame.Navigate(new Uri(address == "/" ? StartPage : address, UriKind.Relative));
+                    Launch(address == "/" ? StartPage : address);
                     break;
                 case "open":
-                    Frame.Navigate(new Uri(words[1], UriKind.Relative));
+                    Launch(words[1]);
                     break;
                 default:
                     Print("commands: show, tap NAME, select NAME N, type NAME TEXT, back, tiles, tile N, open URI, agent, ok, cancel, quit");
                     break;
             }
+        }
+
+        /// <summary>
+        /// Runs the action on the UI dispatcher after what is already queued there, and waits for it
+        /// (30 s at most), unless a message box is waiting for its answer first.
+        /// </summary>
+        private void Flush(Action action)
+        {
+            ManualResetEventSlim done = new ManualResetEventSlim();
+            Deployment.Current.Dispatcher.BeginInvoke(() =>
+            {
+                try
+                {
+                    action();
+                }
+                finally
+                {
+                    done.Set();
+                }
+            });
+            WaitHandle.WaitAny(new WaitHandle[] { done.WaitHandle, asking.WaitHandle }, TimeSpan.FromSeconds(30));
         }
 
         private void Close()
@@ -157,8 +199,21 @@ namespace PhoneHost
 
         private static object Find(PhoneApplicationPage page, string name)
         {
-            object found = page.FindName(name);
+            object found = Visible(page, name);
             if (found == null) throw new FormatException();
+            return found;
+        }
+
+        /// <summary>
+        /// A named element that the user can see, or null.
+        /// </summary>
+        private static object Visible(PhoneApplicationPage page, string name)
+        {
+            object found = page.FindName(name);
+            for (FrameworkElement element = found as FrameworkElement; element != null; element = element.Parent)
+            {
+                if (element.Visibility == Visibility.Collapsed) return null;
+            }
             return found;
         }
 
@@ -168,7 +223,7 @@ namespace PhoneHost
         private void Tap(PhoneApplicationPage page, string name)
         {
             ApplicationBar bar = page.ApplicationBar;
-            object target = page.FindName(name);
+            object target = Visible(page, name);
             if (target == null && bar != null && bar.IsVisible)
             {
                 target = bar.Buttons.Cast<ApplicationBarMenuItem>().Concat(bar.MenuItems.Cast<ApplicationBarMenuItem>()).FirstOrDefault(x => x.Text == name);
@@ -193,6 +248,7 @@ namespace PhoneHost
                 return MessageBoxResult.OK;
             }
             Print("message box: " + text + " (ok / cancel?)");
+            asking.Set();
             return answers.Take();
         }
 

@@ -14,10 +14,11 @@ namespace PhoneHost
             new Thread(() =>
             {
                 string line;
-                while (!host.Closed && (line = Console.ReadLine()) != null)
+                while ((line = Console.ReadLine()) != null && line.Trim() != "quit")
                 {
                     host.Execute(line);
                 }
+                host.Execute("quit");
                 Environment.Exit(0);
             }) { IsBackground = true }.Start();
             Deployment.Current.Dispatcher.Run();

@@ -1,6 +1,7 @@
 // Stand-in for the Taobao gateway (/router/rest), its sign-in service (/authorize, /token, /redirect)
 // and its picture server (/pic/...), on HttpListener bound to 127.0.0.1. It answers from its data
-// file, read again on each request, and keeps the tokens it issued in memory.
+// file, read again on each request, and keeps the tokens it issued beside it (data.xml.tokens), so a
+// phone's sign-in outlives a restart of the server, as with the real service.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -42,6 +43,18 @@ namespace TaobaoServer
         {
             listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
             this.dataPath = dataPath;
+            if (File.Exists(TokensPath))
+            {
+                foreach (XElement token in XElement.Load(TokensPath).Elements())
+                {
+                    (token.Name == "access" ? accessTokens : refreshTokens)[(string)token.Attribute("token")] = new Grant() { AppKey = (string)token.Attribute("app_key"), Expires = (DateTime)token.Attribute("expires") };
+                }
+            }
+        }
+
+        private string TokensPath
+        {
+            get { return dataPath + ".tokens"; }
         }
 
         public void Start()
@@ -76,6 +89,8 @@ namespace TaobaoServer
         {
             HttpListenerRequest request = context.Request;
             string baseAddress = request.Url.GetLeftPart(UriPartial.Authority);
+            // No connection outlives its request, so none is left open to a server that has stopped.
+            context.Response.KeepAlive = false;
             try
             {
                 XElement data = XElement.Load(dataPath);
@@ -337,6 +352,7 @@ namespace TaobaoServer
             {
                 accessTokens[accessToken] = new Grant() { AppKey = appKey, Expires = DateTime.Now.AddSeconds(expiresIn) };
                 refreshTokens[refreshToken] = new Grant() { AppKey = appKey, Expires = DateTime.Now.AddSeconds(reExpiresIn) };
+                new XElement("tokens", accessTokens.Select(x => Save("access", x)), refreshTokens.Select(x => Save("refresh", x))).Save(TokensPath);
             }
             return new Dictionary<string, object>()
             {
@@ -347,6 +363,11 @@ namespace TaobaoServer
                 { "re_expires_in", reExpiresIn },
                 { "taobao_user_nick", (string)data.Element("buyer").Element("nick") }
             };
+        }
+
+        private static XElement Save(string kind, KeyValuePair<string, Grant> token)
+        {
+            return new XElement(kind, new XAttribute("token", token.Key), new XAttribute("app_key", token.Value.AppKey), new XAttribute("expires", token.Value.Expires));
         }
 
         private bool IsValid(Dictionary<string, Grant> tokens, string token, string appKey)

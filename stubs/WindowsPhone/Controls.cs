@@ -200,7 +200,8 @@ namespace System.Windows.Controls
     }
 
     /// <summary>
-    /// A list whose selected index the user changes; SelectionChanged follows each change.
+    /// A list whose selected index the user changes; SelectionChanged follows each change. An index
+    /// past its items is refused.
     /// </summary>
     public class Selector : ItemsControl
     {
@@ -211,6 +212,10 @@ namespace System.Windows.Controls
             get { return GetProperty(-1); }
             set
             {
+                if (value < -1 || value >= (ItemsSource != null ? ItemsSource.Cast<object>().Count() : Items.Count))
+                {
+                    throw new ArgumentOutOfRangeException("value");
+                }
                 int old = SelectedIndex;
                 SetProperty(value);
                 if (old != value && SelectionChanged != null) SelectionChanged(this, new SelectionChangedEventArgs(new object[0], new object[0]));

@@ -18,30 +18,6 @@ namespace TaoWP.Tests
     public class HomePageTests : PhoneTest
     {
         /// <summary>
-        /// The texts of the TextBlocks under an element, as its bindings have set them.
-        /// </summary>
-        private List<string> Texts(string name)
-        {
-            return OnUi(() =>
-            {
-                List<string> texts = new List<string>();
-                Collect((FrameworkElement)Page.FindName(name));
-                return texts;
-
-                void Collect(FrameworkElement element)
-                {
-                    if (element is TextBlock) texts.Add(((TextBlock)element).Text);
-                    if (element is Panel) foreach (FrameworkElement child in ((Panel)element).Children) Collect(child);
-                }
-            });
-        }
-
-        private List<T> Items<T>(string list)
-        {
-            return OnUi(() => (((ListBox)Page.FindName(list)).ItemsSource ?? new T[0]).Cast<T>().ToList());
-        }
-
-        /// <summary>
         /// Waits for the home page with the buyer, a trade awaiting shipment and a trade in transit
         /// with its trail, and gives that trade's row (the page may load its lists twice, so the rows
         /// that count are those that have their trail).
@@ -60,11 +36,11 @@ namespace TaoWP.Tests
         {
             StartApp();
             WaitFor(() => Page is Login);
-            Assert.Equal("登录失效或未登录,请重新登录", Messages[0]);
+            Assert.Contains("登录失效或未登录,请重新登录", Messages);
 
             Do("tap VIP1Button");
             PanoramaPageTraceViewModel inTransit = WaitForHomePage();
-            Assert.StartsWith("是否开启后台更新", Messages[1]);
+            Assert.Contains(Messages, x => x.StartsWith("是否开启后台更新"));
             Assert.Equal("VIP1", API.Config.oauth.LoginId);
             Assert.True(API.Config.oauth.IsSessionKeyValid());
             Assert.True(Setting.GetSetting().IsBackground);

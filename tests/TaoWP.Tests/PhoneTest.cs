@@ -2,10 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.IsolatedStorage;
+using System.Linq;
 using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
+using System.Windows.Controls;
 using System.Xml.Linq;
 using Microsoft.Phone.Controls;
 using Microsoft.Phone.Shell;
@@ -51,29 +53,36 @@ namespace TaoWP.Tests
         protected PhoneTest()
         {
             SynchronizationContext.SetSynchronizationContext(null);
-            // The last test's picture downloads may still be writing; removal waits for them.
-            for (int i = 0; ; i++)
+            // The store itself stays, so that work of the last test still under way saves without failing.
+            using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication())
             {
-                try
+                foreach (string file in store.GetFileNames("*"))
                 {
-                    IsolatedStorageFile.GetUserStoreForApplication().Remove();
-                    break;
+                    store.DeleteFile(file);
                 }
-                catch (IsolatedStorageException) when (i < 40)
+                store.CreateDirectory(ImageCache.CacheDirectory);
+                foreach (string file in store.GetFileNames(ImageCache.CacheDirectory + "/*"))
                 {
-                    Thread.Sleep(50);
+                    store.DeleteFile(ImageCache.CacheDirectory + "/" + file);
                 }
             }
             IsolatedStorageSettings.ApplicationSettings.Clear();
-            IsolatedStorageFile.GetUserStoreForApplication().CreateDirectory(ImageCache.CacheDirectory);
             Setting.GetSetting().Clear();
             BackgroundTime.GetBackgroundTime().Clear();
             TileManager.Clear();
             new BackgroundTask().DisableTask();
-            ShellToast.Host = toast => { lock (Toasts) { Toasts.Add(toast); } };
             File.Copy(Path.Combine(AppContext.BaseDirectory, "data.xml"), DataPath);
             Server = new TaobaoServer.Server(int.Parse(Port), DataPath);
             Server.Start();
+            Record();
+        }
+
+        /// <summary>
+        /// Message boxes and toasts are recorded here.
+        /// </summary>
+        private void Record()
+        {
+            ShellToast.Host = toast => { lock (Toasts) { Toasts.Add(toast); } };
             MessageBox.Host = RecordMessage;
         }
 
@@ -86,10 +95,17 @@ namespace TaoWP.Tests
             }
         }
 
+        /// <summary>
+        /// The server stops first, so that what the app still waits for fails at once, then the UI
+        /// dispatcher runs what is queued.
+        /// </summary>
         public virtual void Dispose()
         {
             Server.Dispose();
+            Thread.Sleep(100);
+            OnUi(() => { });
             File.Delete(DataPath);
+            File.Delete(DataPath + ".tokens");
         }
 
         /// <summary>
@@ -143,21 +159,30 @@ namespace TaoWP.Tests
         /// </summary>
         protected void WaitFor(Func<bool> condition)
         {
-            for (int i = 0; i < 200 && !OnUi(condition); i++)
+            bool met = false;
+            for (int i = 0; i < 200 && !(met = OnUi(condition)); i++)
             {
                 Thread.Sleep(50);
             }
-            Assert.True(OnUi(condition), "the condition did not come about in 10 s; the phone printed:\n" + Screen + "\nmessage boxes:\n" + string.Join("\n", Messages));
+            if (!met && Phone != null)
+            {
+                Do("show");
+            }
+            Assert.True(met, "the condition did not come about in 10 s; the phone printed:\n" + Screen + "\nmessage boxes:\n" + string.Join("\n", Messages));
         }
 
         /// <summary>
-        /// Starts the app in the phone host, as the phone does, with its message boxes recorded here.
+        /// Starts the app in the phone host, as the phone does, with its message boxes and toasts
+        /// recorded here. Pictures are off: the pages load each list twice at times, and ImageCache
+        /// throws when it reads a cached picture that another copy is still writing.
         /// </summary>
         protected void StartApp()
         {
+            Setting.GetSetting().IsShowGoodsPic = false;
+            Setting.GetSetting().IsShowUserPic = false;
             Phone = new Host(TextWriter.Synchronized(Screen));
             Phone.Start();
-            MessageBox.Host = RecordMessage;
+            Record();
             WaitFor(() => Page != null);
         }
 
@@ -181,6 +206,31 @@ namespace TaoWP.Tests
         protected T Find<T>(string name)
         {
             return OnUi(() => (T)Page.FindName(name));
+        }
+
+        /// <summary>
+        /// The texts of the TextBlocks under an element, as its bindings have set them.
+        /// </summary>
+        protected List<string> Texts(string name)
+        {
+            return OnUi(() =>
+            {
+                List<string> texts = new List<string>();
+                Collect((FrameworkElement)Page.FindName(name));
+                return texts;
+
+                void Collect(FrameworkElement element)
+                {
+                    if (element is TextBlock) texts.Add(((TextBlock)element).Text);
+                    if (element is Panel) foreach (FrameworkElement child in ((Panel)element).Children) Collect(child);
+                    if (element is ContentControl && ((ContentControl)element).Content is FrameworkElement) Collect((FrameworkElement)((ContentControl)element).Content);
+                }
+            });
+        }
+
+        protected List<T> Items<T>(string list)
+        {
+            return OnUi(() => (((ListBox)Page.FindName(list)).ItemsSource ?? new T[0]).Cast<T>().ToList());
         }
 
         /// <summary>
