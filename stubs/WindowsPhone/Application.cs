@@ -70,7 +70,7 @@ namespace System.Windows
             {
                 return null;
             }
-            return new StreamResourceInfo(File.OpenRead(path), null);
+            return new StreamResourceInfo(File.OpenRead(path));
         }
     }
 }
@@ -113,14 +113,11 @@ namespace System.Windows.Resources
 {
     public class StreamResourceInfo
     {
-        public StreamResourceInfo(Stream stream, string contentType)
+        public StreamResourceInfo(Stream stream)
         {
             Stream = stream;
-            ContentType = contentType;
         }
 
         public Stream Stream { get; private set; }
-
-        public string ContentType { get; private set; }
     }
 }

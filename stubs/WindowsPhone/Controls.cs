@@ -10,15 +10,6 @@ namespace System.Windows.Controls
 {
     public class SelectionChangedEventArgs : RoutedEventArgs
     {
-        public SelectionChangedEventArgs(IList removedItems, IList addedItems)
-        {
-            RemovedItems = removedItems;
-            AddedItems = addedItems;
-        }
-
-        public IList RemovedItems { get; private set; }
-
-        public IList AddedItems { get; private set; }
     }
 
     public delegate void SelectionChangedEventHandler(object sender, SelectionChangedEventArgs e);
@@ -218,7 +209,7 @@ namespace System.Windows.Controls
                 }
                 int old = SelectedIndex;
                 SetProperty(value);
-                if (old != value && SelectionChanged != null) SelectionChanged(this, new SelectionChangedEventArgs(new object[0], new object[0]));
+                if (old != value && SelectionChanged != null) SelectionChanged(this, new SelectionChangedEventArgs());
             }
         }
     }

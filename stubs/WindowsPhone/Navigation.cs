@@ -22,16 +22,6 @@ namespace System.Windows.Navigation
 
     public class NavigationFailedEventArgs : EventArgs
     {
-        public NavigationFailedEventArgs(Exception exception, Uri uri)
-        {
-            Exception = exception;
-            Uri = uri;
-        }
-
-        public Exception Exception { get; private set; }
-
-        public Uri Uri { get; private set; }
-
         public bool Handled { get; set; }
     }
 

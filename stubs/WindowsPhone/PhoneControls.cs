@@ -116,9 +116,9 @@ namespace Microsoft.Phone.Controls
                 }
                 page = (PhoneApplicationPage)Activator.CreateInstance(app.GetType((string)xaml.Attribute(XamlLoader.Xaml + "Class"), true));
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                NavigationFailedEventArgs failed = new NavigationFailedEventArgs(ex, source);
+                NavigationFailedEventArgs failed = new NavigationFailedEventArgs();
                 if (NavigationFailed != null) NavigationFailed(this, failed);
                 if (!failed.Handled) throw;
                 return;

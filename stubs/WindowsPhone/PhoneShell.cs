@@ -42,7 +42,6 @@ namespace Microsoft.Phone.Shell
 
     public class ApplicationBarIconButton : ApplicationBarMenuItem
     {
-        public Uri IconUri { get; set; }
     }
 
     public enum IdleDetectionMode
