@@ -88,14 +88,15 @@ namespace PhoneHost
         public void Execute(string line)
         {
             string[] words = line.Trim().Split(new char[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
-            if (words.Length == 0) return;
-            switch (words[0])
+            switch (words.FirstOrDefault())
             {
+                case null:
+                    break;
                 case "ok":
                 case "cancel":
                     asking.Reset();
                     answers.Add(words[0] == "ok" ? MessageBoxResult.OK : MessageBoxResult.Cancel);
-                    return;
+                    break;
                 case "agent":
                     Flush(() => { });
                     RunAgent();
@@ -103,18 +104,21 @@ namespace PhoneHost
                 case "quit":
                     Flush(() => { if (!Closed) Close(); });
                     return;
+                default:
+                    Flush(() =>
+                    {
+                        try
+                        {
+                            Perform(words);
+                        }
+                        catch (Exception ex) when (ex is FormatException || ex is IndexOutOfRangeException || ex is ArgumentOutOfRangeException)
+                        {
+                            Print("can't do: " + line);
+                        }
+                    });
+                    break;
             }
-            Flush(() =>
-            {
-                try
-                {
-                    Perform(words);
-                }
-                catch (Exception ex) when (ex is FormatException || ex is IndexOutOfRangeException || ex is ArgumentOutOfRangeException)
-                {
-                    Print("can't do: " + line);
-                }
-            });
+            // What the action set going on the dispatcher (a navigation, then the page's Loaded) runs too.
             Flush(() => { });
             Flush(() => { });
         }
@@ -122,9 +126,9 @@ namespace PhoneHost
         private void Perform(string[] words)
         {
             PhoneApplicationPage page = Frame.Content as PhoneApplicationPage;
-            if (Closed && words[0] != "tiles" && words[0] != "tile" && words[0] != "open")
+            if ((Closed || page == null) && words[0] != "tiles" && words[0] != "tile" && words[0] != "open")
             {
-                Print("the app is closed: tile N or open URI starts it");
+                Print(Closed ? "the app is closed: tile N or open URI starts it" : "no page yet");
                 return;
             }
             switch (words[0])

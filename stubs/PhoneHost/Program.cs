@@ -13,6 +13,8 @@ namespace PhoneHost
             host.Start();
             new Thread(() =>
             {
+                // The start page first, as the phone shows it before the user can act.
+                host.Execute("");
                 string line;
                 while ((line = Console.ReadLine()) != null && line.Trim() != "quit")
                 {
