@@ -39,7 +39,7 @@ namespace PhoneHost
         /// <summary>
         /// The back key left the first page, or quit: the app has closed.
         /// </summary>
-        public bool Closed { get; private set; }
+        private bool Closed { get; set; }
 
         private string StartPage
         {

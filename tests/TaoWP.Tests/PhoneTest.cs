@@ -192,7 +192,6 @@ namespace TaoWP.Tests
         protected void Do(string action)
         {
             Phone.Execute(action);
-            OnUi(() => { });
         }
 
         /// <summary>
