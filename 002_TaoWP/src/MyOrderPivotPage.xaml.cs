@@ -152,7 +152,7 @@ namespace TaoWP
                     orderViewModel.OrderToViewModel(order);
                     Orders.Add(orderViewModel);
                 }
-                else { Orders = null; }
+                else { Orders = null; break; }
             }
 
             OrderGrid.DataContext = Orders;

@@ -133,8 +133,10 @@ namespace TaoWP
                 if (Config.oauth.Refresh(OauthRefreshCallback))
                 {
                     loginTimer.Interval = TimeSpan.FromSeconds(1);
-                    // A new Tick handler is attached on every refresh attempt. Repeated calls to
-                    // Load make the timer fire the handler more than once per second.
+                    // Each wait counts its own 30 ticks, and the handler is attached once however
+                    // often Load runs.
+                    loginTime = 0;
+                    loginTimer.Tick -= new System.EventHandler(timer_Tick);
                     loginTimer.Tick += new System.EventHandler(timer_Tick);
                     loginTimer.Start();
                 }
@@ -150,6 +152,8 @@ namespace TaoWP
         /// </summary>
         private void Refresh()
         {
+            // The lists are unbound here, so the loads must fetch them again, not keep the caches.
+            Status = 2;
             UserStackPanel.DataContext = null;
             TradeTraceListBox.DataContext = null;
             WaitSendListBox.DataContext = null;
@@ -205,14 +209,13 @@ namespace TaoWP
             {
                 loginTimer.Stop();
                 ReLogin();
+                return;
             }
             else
             {
                 LoginTextBlock.Text += @".";
             }
 
-            // This check also runs on the tick that gave up. It can therefore refresh the page
-            // right after ReLogin has started navigating away.
             if (Config.oauth.IsSessionKeyValid())
             {
                 loginTimer.Stop();
@@ -357,6 +360,11 @@ namespace TaoWP
                 }
 
                 TileManager.MainTileInfo.CheckTrace(tids);
+                if (tids.Count == 0)
+                {
+                    //预先加载
+                    MyTaobaoPivotPageForeLoad();
+                }
             }
             if (e.Error != null)//出现错误
             {
@@ -404,15 +412,15 @@ namespace TaoWP
                         break;
                     }
                 }
+            }
 
-                // Counts replies. Preloading starts once the count reaches the number of listed
-                // trades. With zero trades, no reply arrives, so this path never fires.
-                time++;
-                if (time >= panoramaPageTraces.Count)
-                {
-                    //预先加载
-                    MyTaobaoPivotPageForeLoad();
-                }
+            // Counts replies, failed ones too. Preloading starts once the count reaches the number
+            // of listed trades; with zero trades it starts when the list arrives.
+            time++;
+            if (time >= panoramaPageTraces.Count)
+            {
+                //预先加载
+                MyTaobaoPivotPageForeLoad();
             }
             if (e.Error != null)//出现错误
             {

@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using System.Xml.Linq;
@@ -91,6 +94,46 @@ namespace TaoWP.Tests
             Assert.True(API.Config.oauth.IsSessionKeyValid());
             Assert.NotEqual(lapsed, API.Config.oauth.Tokens.Single().AccessToken);
             Assert.DoesNotContain("登录失效或未登录,请重新登录", Messages);
+
+            // It lapses again while another page is shown: back on the home page, once it is
+            // renewed, the lists are fetched again.
+            object shown = OnUi(() => Find<ListBox>("TradeTraceListBox").DataContext);
+            Do("tap MyTradeTaobaoBlock");
+            API.Config.oauth.Tokens.Single().AccessTokenExpires = DateTime.Now.AddMinutes(-1);
+            Do("back");
+            WaitFor(() => Find<ListBox>("TradeTraceListBox").DataContext != null && Find<ListBox>("TradeTraceListBox").DataContext != shown);
+            WaitForHomePage();
+            Assert.DoesNotContain("登录失效或未登录,请重新登录", Messages);
+        }
+
+        [Fact]
+        public void AfterASignInThatTimedOutTheNextWaitHasItsOwnThirtySeconds()
+        {
+            SignIn("VIP1");
+            API.Config.oauth.Tokens.Single().AccessTokenExpires = DateTime.Now.AddMinutes(-1);
+            // The sign-in service takes the renewal and never answers.
+            Server.Dispose();
+            TcpListener silent = new TcpListener(IPAddress.Loopback, int.Parse(Port));
+            silent.Start();
+            try
+            {
+                Answers.Enqueue(MessageBoxResult.Cancel);
+                StartApp();
+                Thread.Sleep(TimeSpan.FromSeconds(32));
+                Assert.Equal(new[] { "登录失效或未登录,请重新登录" }, Messages);
+
+                Do("tap MyCollectionTaobaoBlock");
+                Do("back");
+                Thread.Sleep(TimeSpan.FromSeconds(3));
+                Assert.Single(Messages);
+                Assert.IsType<PanoramaPage1>(OnUi(() => Page));
+            }
+            finally
+            {
+                silent.Stop();
+            }
+            // The renewal then fails, which ends the wait.
+            WaitFor(() => Messages.Count == 2);
         }
 
         [Fact]
