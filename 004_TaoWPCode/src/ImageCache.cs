@@ -18,6 +18,12 @@ namespace TaoWPCode
         private readonly string _filePath;
 
         /// <summary>
+        /// Held while a cached file is written or read, so no copy reads a file that another copy
+        /// is still writing.
+        /// </summary>
+        private static readonly object _cacheLock = new object();
+
+        /// <summary>
         /// Runs once per app domain, so the cache folder exists before any instance builds a path
         /// inside it.
         /// </summary>
@@ -60,13 +66,16 @@ namespace TaoWPCode
 
         private void SetCacheStreamSource()
         {
-            using (var isoFile = IsolatedStorageFile.GetUserStoreForApplication())
+            lock (_cacheLock)
             {
-                // 打开独立存储区中的图片文件
-                using (var isoFileStream = isoFile.OpenFile(_filePath, FileMode.Open, FileAccess.Read))
+                using (var isoFile = IsolatedStorageFile.GetUserStoreForApplication())
                 {
-                    //将流赋予给 BitmapSource
-                    SetSource(isoFileStream);
+                    // 打开独立存储区中的图片文件
+                    using (var isoFileStream = isoFile.OpenFile(_filePath, FileMode.Open, FileAccess.Read))
+                    {
+                        //将流赋予给 BitmapSource
+                        SetSource(isoFileStream);
+                    }
                 }
             }
         }
@@ -92,11 +101,23 @@ namespace TaoWPCode
                 var response = request.EndGetResponse(asyncResult);
                 using (var responseStream = response.GetResponseStream())
                 {
-                    using (var isoFile = IsolatedStorageFile.GetUserStoreForApplication())
+                    lock (_cacheLock)
                     {
-                        using (IsolatedStorageFileStream isoFileStream = isoFile.OpenFile(_filePath, FileMode.Create, FileAccess.Write))
+                        using (var isoFile = IsolatedStorageFile.GetUserStoreForApplication())
                         {
-                            responseStream.CopyTo(isoFileStream);
+                            try
+                            {
+                                using (IsolatedStorageFileStream isoFileStream = isoFile.OpenFile(_filePath, FileMode.Create, FileAccess.Write))
+                                {
+                                    responseStream.CopyTo(isoFileStream);
+                                }
+                            }
+                            catch (Exception)
+                            {
+                                // A file cut short would be shown from the cache from then on.
+                                isoFile.DeleteFile(_filePath);
+                                throw;
+                            }
                         }
                     }
                 }

@@ -13,7 +13,8 @@ namespace TaoWPCode
         {
             // FileMode.Create truncates any existing file, so an older, longer payload leaves no
             // trailing bytes.
-            using (var isoStream = new IsolatedStorageFileStream(path, FileMode.Create, IsolatedStorageFile.GetUserStoreForApplication()))
+            using (var iso = IsolatedStorageFile.GetUserStoreForApplication())
+            using (var isoStream = new IsolatedStorageFileStream(path, FileMode.Create, iso))
             {
                 XMLSerializerHelper.Serialize(isoStream, objForSerialization);
 
@@ -28,25 +29,28 @@ namespace TaoWPCode
 
         public static object Read(string path, System.Type t)
         {
-            var iso = IsolatedStorageFile.GetUserStoreForApplication();
-            // A missing file gives null instead of an exception, so callers must handle null.
-            if (iso.FileExists(path))
+            using (var iso = IsolatedStorageFile.GetUserStoreForApplication())
             {
-                using (var file = new IsolatedStorageFileStream(path, FileMode.Open, IsolatedStorageFile.GetUserStoreForApplication()))
+                // A missing file gives null instead of an exception, so callers must handle null.
+                if (iso.FileExists(path))
                 {
-                    return XMLSerializerHelper.Deserialize(file,t);
+                    using (var file = new IsolatedStorageFileStream(path, FileMode.Open, iso))
+                    {
+                        return XMLSerializerHelper.Deserialize(file,t);
+                    }
                 }
-            }
-            else
-            {
-                return null;
+                else
+                {
+                    return null;
+                }
             }
         }
 
         public static void AppendLog(Log log, string path)
         {
             // FileMode.Append creates the file on first use and adds each entry at the end.
-            using (var isoStream = new IsolatedStorageFileStream(path, FileMode.Append, IsolatedStorageFile.GetUserStoreForApplication()))
+            using (var iso = IsolatedStorageFile.GetUserStoreForApplication())
+            using (var isoStream = new IsolatedStorageFileStream(path, FileMode.Append, iso))
             {
                 using (var sw = new StreamWriter(isoStream))
                 {
@@ -60,28 +64,30 @@ namespace TaoWPCode
 
         public static void Delete(string path)
         {
-            var iso = IsolatedStorageFile.GetUserStoreForApplication();
-            if (iso.FileExists(path))
+            using (var iso = IsolatedStorageFile.GetUserStoreForApplication())
             {
-                iso.DeleteFile(path);
-            }
-
-            // The directory branch only deletes files; the directory itself and any subdirectories
-            // stay in place.
-            if (iso.DirectoryExists(path))
-            {
-                // The pattern is plain concatenation, so path should end with a separator for the
-                // names to join correctly.
-                string[] fileNames = iso.GetFileNames(path + "*");
-
-                // Lists again after each pass and stops only when no matching file is left.
-                while (fileNames.Length>0)
+                if (iso.FileExists(path))
                 {
-                    for (int i = 0; i < fileNames.Length; i++)
+                    iso.DeleteFile(path);
+                }
+
+                // The directory branch only deletes files; the directory itself and any subdirectories
+                // stay in place.
+                if (iso.DirectoryExists(path))
+                {
+                    // The pattern is plain concatenation, so path should end with a separator for the
+                    // names to join correctly.
+                    string[] fileNames = iso.GetFileNames(path + "*");
+
+                    // Lists again after each pass and stops only when no matching file is left.
+                    while (fileNames.Length>0)
                     {
-                        iso.DeleteFile(path + fileNames[i]);
+                        for (int i = 0; i < fileNames.Length; i++)
+                        {
+                            iso.DeleteFile(path + fileNames[i]);
+                        }
+                        fileNames = iso.GetFileNames(path+"*");
                     }
-                    fileNames = iso.GetFileNames(path+"*");
                 }
             }
         }

@@ -281,8 +281,14 @@ namespace TaskLocationAgent
         private void AddLog(string content)
         {
             MutexManager.BackgroundLogMutex.WaitOne();
-            IsolatedStorageHelper.AppendLog(new Log() { Time = DateTime.Now, Dec = content }, "Log.txt");
-            MutexManager.BackgroundLogMutex.ReleaseMutex();
+            try
+            {
+                IsolatedStorageHelper.AppendLog(new Log() { Time = DateTime.Now, Dec = content }, "Log.txt");
+            }
+            finally
+            {
+                MutexManager.BackgroundLogMutex.ReleaseMutex();
+            }
         }
 
         //关闭后台代理

@@ -84,9 +84,14 @@ namespace TaoWP.Tests
             Assert.Contains("SessionKey刷新成功", ReadLog());
             Assert.Contains("没有可查询物流", ReadLog());
 
-            API.Config.oauth.Clear();
+            // A refresh token that the sign-in service refuses.
+            API.Config.oauth.Tokens.Single().AccessTokenExpires = DateTime.Now.AddMinutes(-1);
+            API.Config.oauth.Tokens.Single().RefreshToken = "revoked";
             Assert.True(RunAgent());
             Assert.Contains("SessionKey刷新失败", ReadLog());
+
+            API.Config.oauth.Clear();
+            Assert.True(RunAgent());
         }
     }
 }

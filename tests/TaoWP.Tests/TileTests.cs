@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.IO.IsolatedStorage;
 using System.Linq;
 using API.Domain;
 using Microsoft.Phone.Scheduler;
@@ -158,6 +160,33 @@ namespace TaoWP.Tests
             Setting.GetSetting().IsBackground = false;
             Assert.False(new BackgroundTask().Start(null));
             Assert.Null(ScheduledActionService.Find("TaoWPPeriodic"));
+
+            // One instance, made before any task exists, switched on twice, off and on again.
+            BackgroundTask kept = new BackgroundTask();
+            Setting.GetSetting().IsBackground = true;
+            Assert.True(kept.Start(null));
+            Assert.True(kept.Start(null));
+            Setting.GetSetting().IsBackground = false;
+            Assert.False(kept.Start(null));
+            Setting.GetSetting().IsBackground = true;
+            Assert.True(kept.Start(null));
+            Assert.NotNull(ScheduledActionService.Find("TaoWPPeriodic"));
+        }
+
+        [Fact]
+        public void ASaveThatFailsLeavesTheFileFreeForTheNextSave()
+        {
+            IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication();
+            foreach (KeyValuePair<string, Action> save in new Dictionary<string, Action>() { { "MainTileInfo.txt", TileManager.MainTileInfo.Save }, { "TraceTileInfo.txt", TileManager.TraceTileInfo.Save } })
+            {
+                // While the file is in use the save fails; the next save, on the app's UI thread as
+                // in the agent, goes through.
+                using (store.OpenFile(save.Key, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.None))
+                {
+                    Assert.ThrowsAny<Exception>(save.Value);
+                }
+                OnUi(save.Value);
+            }
         }
     }
 }

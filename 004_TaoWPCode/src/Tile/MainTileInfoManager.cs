@@ -185,14 +185,20 @@ namespace TaoWPCode.Tile
         }
         
         /// <summary>
-        /// Same pattern as the trace store, under its own named mutex; an exception while saving
-        /// leaves the mutex held.
+        /// Same pattern as the trace store, under its own named mutex, which an exception while
+        /// saving releases too.
         /// </summary>
         public void Save()
         {
             MutexManager.MainTileInfoMutex.WaitOne();
-            IsolatedStorageHelper.Save(this, "MainTileInfo.txt");
-            MutexManager.MainTileInfoMutex.ReleaseMutex();
+            try
+            {
+                IsolatedStorageHelper.Save(this, "MainTileInfo.txt");
+            }
+            finally
+            {
+                MutexManager.MainTileInfoMutex.ReleaseMutex();
+            }
         }
 
         public void Clear()

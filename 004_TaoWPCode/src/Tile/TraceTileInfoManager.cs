@@ -172,13 +172,19 @@ namespace TaoWPCode.Tile
 
         /// <summary>
         /// The named mutex serialises writes to the file with any other holder of the same name,
-        /// such as the background agent. If the helper throws, the mutex is never released.
+        /// such as the background agent. It is released even when the helper throws.
         /// </summary>
         public void Save()
         {
             MutexManager.TraceTileInfoMutex.WaitOne();
-            IsolatedStorageHelper.Save(this, "TraceTileInfo.txt");
-            MutexManager.TraceTileInfoMutex.ReleaseMutex();
+            try
+            {
+                IsolatedStorageHelper.Save(this, "TraceTileInfo.txt");
+            }
+            finally
+            {
+                MutexManager.TraceTileInfoMutex.ReleaseMutex();
+            }
         }
 
         /// <summary>
