@@ -58,6 +58,8 @@ namespace TaoWPAppCode
                 ScheduledActionService.Remove(taskName);
             }
             ret = SafeAddScheduledAction(task);
+            // Kept for the next call on this instance only while the scheduler holds it.
+            periodicTask = ret ? task : null;
             if (Debugger.IsAttached)
             {
                 try
@@ -112,6 +114,7 @@ namespace TaoWPAppCode
             if (task != null)
             {
                 ScheduledActionService.Remove(task.Name);
+                periodicTask = null;
             }
         }
 
