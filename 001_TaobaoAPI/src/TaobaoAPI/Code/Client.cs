@@ -122,11 +122,12 @@ namespace TaobaoAPI.Code
         /// <param name="e">数据下载完成事件参数</param>
         private void client_DownloadStringCompleted(object sender, DownloadStringCompletedEventArgs e)
         {
+            XElement topResponse = null;
             try
             {
                 result = e.Result;
 
-                XElement topResponse = XElement.Parse(result);
+                topResponse = XElement.Parse(result);
                 // The server signals failure by the name of the root element, not by the HTTP
                 // status.
                 if (topResponse.Name != "error_response")
@@ -138,7 +139,9 @@ namespace TaobaoAPI.Code
                     OnLoadDataCompleted(null, ErrorResponse.ParseXElement(topResponse));
                 }
             }
-            catch (Exception)
+            // Only a reply that can't be read is TaoWP03; what a subscriber throws is not reported
+            // to it as a second reply.
+            catch (Exception) when (topResponse == null)
             {
                 ErrorResponse error = ErrorResponse.GetErrorResponse("TaoWP03");
                 OnLoadDataCompleted(null, error);
