@@ -92,7 +92,7 @@ namespace TaoWP
             OpenWebBrowser("VIP2");
         }
 
-        private void VPI3Button_Click(object sender, RoutedEventArgs e)
+        private void VIP3Button_Click(object sender, RoutedEventArgs e)
         {
             OpenWebBrowser("VIP3");
         }

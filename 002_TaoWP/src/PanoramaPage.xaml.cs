@@ -29,11 +29,6 @@ namespace TaoWP
     public class PanoramaPage1 : PhoneApplicationPage
     {
         public TaobaoAPI.EventArgs.UserGetCompletedEventArgs userGetCompletedEventArgs;
-        /// <summary>
-        /// Status meanings: 0 is first entry, 1 is a normal re-entry, 2 is a refresh and 3 is a
-        /// full refresh. Loaded dispatches on this value, and the load methods reread it to decide
-        /// whether to reuse cached results.
-        /// </summary>
         private PanoramaPageTraces panoramaPageTraces;
         private PanoramaPageWaitSends panoramaPageWaitSends;
         /// <summary>
@@ -53,12 +48,17 @@ namespace TaoWP
         /// <summary>
         /// 判断用户已查询的个数
         /// </summary>
-        private int time = 0;
+        private int traceCallBackTime = 0;
 
         //我的淘宝预先加载数据
         private TradesBoughtGetCompletedEventArgs tradesBoughtGetCompletedEventArgs;
 
-        //当前视图
+        /// <summary>
+        /// 当前视图。
+        /// Status meanings: 0 is first entry, 1 is a normal re-entry, 2 is a refresh and 3 is a
+        /// full refresh. Loaded dispatches on this value, and the load methods reread it to decide
+        /// whether to reuse cached results.
+        /// </summary>
         public int Status = 0;
 
         //判断登陆超时
@@ -171,7 +171,7 @@ namespace TaoWP
             traceTradeResult = null;
             traceResult = null;
             userResult = null;
-            time = 0;
+            traceCallBackTime = 0;
             tradesBoughtGetCompletedEventArgs = null;
             loginTime = 0;
             Load();
@@ -416,8 +416,8 @@ namespace TaoWP
 
             // Counts replies, failed ones too. Preloading starts once the count reaches the number
             // of listed trades; with zero trades it starts when the list arrives.
-            time++;
-            if (time >= panoramaPageTraces.Count)
+            traceCallBackTime++;
+            if (traceCallBackTime >= panoramaPageTraces.Count)
             {
                 //预先加载
                 MyTaobaoPivotPageForeLoad();
@@ -490,7 +490,7 @@ namespace TaoWP
             // again.
             if (Setting.GetSetting().IsPreLoad)
             {
-                time = 0;
+                traceCallBackTime = 0;
 
                 FieldsList fieldsList = new FieldsList(@"seller_nick, tid,created, payment,post_fee, orders.title, orders.pic_path, orders.price, orders.num, orders.status, orders.sku_properties_name");
                 Taobao.Trades.Bought.Get(fieldsList, 1, Setting.GetSetting().TradeNumber, null, TradesBoughtDownloadCompleted);

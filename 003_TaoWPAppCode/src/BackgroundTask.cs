@@ -41,8 +41,8 @@ namespace TaoWPAppCode
         private bool EnableTask(string taskName, string description)
         {
             var task = periodicTask;
-            bool Exists = task != null;
-            if (!Exists)
+            bool exists = task != null;
+            if (!exists)
             {
                 task = new PeriodicTask(taskName);
             }
@@ -51,7 +51,7 @@ namespace TaoWPAppCode
             // expiry forward.
             task.ExpirationTime = DateTime.Now.AddDays(10);
             bool ret = false;
-            if (Exists)
+            if (exists)
             {
                 // A task already registered under this name cannot be added again, so it is
                 // removed first and the updated copy re-added.

@@ -44,10 +44,10 @@ namespace TaoWPCode
             // never share a file.
             _uriSource = ConvertUriToSmallPic(uri);
             _filePath = Path.Combine(CacheDirectory, ConvertUriToFileName(_uriSource));
-            OpenCatchSource();
+            OpenCacheSource();
         }
 
-        private void OpenCatchSource()
+        private void OpenCacheSource()
         {
             bool isFileExists;
             using (var isoFile = IsolatedStorageFile.GetUserStoreForApplication())

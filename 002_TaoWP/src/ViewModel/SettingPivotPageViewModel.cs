@@ -13,7 +13,7 @@ namespace TaoWP.ViewModel
         /// Null until SettingToViewModel runs. Getters fall back to defaults while it is null, but
         /// every setter dereferences it and throws if called before then.
         /// </summary>
-        private TaoWPCode.Setting s;
+        private TaoWPCode.Setting setting;
 
         /// <summary>
         /// Starts as the logged-out label so the page has text before SettingToViewModel supplies a
@@ -42,22 +42,22 @@ namespace TaoWP.ViewModel
         {
             get
             {
-                if(s!=null)
+                if(setting!=null)
                 {
-                    return s.UserNick;
+                    return setting.UserNick;
                 }
                 return null;
             }
             set
             {
-                if (s.UserNick == value)
+                if (setting.UserNick == value)
                 {
                     return;
                 }
-                s.UserNick = value;
+                setting.UserNick = value;
                 // LoginInfo is refreshed before UserNick is raised, so bindings on both see a
                 // consistent state.
-                UpdateLoginInfo(s.UserNick);
+                UpdateLoginInfo(setting.UserNick);
                 RaisePropertyChanged("UserNick");
             }
         }
@@ -66,19 +66,19 @@ namespace TaoWP.ViewModel
         {
             get
             {
-                if (s != null)
+                if (setting != null)
                 {
-                    return s.TradeNumber;
+                    return setting.TradeNumber;
                 }
                 return 0;
             }
             set
             {
-                if (s.TradeNumber == value)
+                if (setting.TradeNumber == value)
                 {
                     return;
                 }
-                s.TradeNumber = value;
+                setting.TradeNumber = value;
                 RaisePropertyChanged("TradeNumber");
             }
         }
@@ -87,19 +87,19 @@ namespace TaoWP.ViewModel
         {
             get
             {
-                if (s != null)
+                if (setting != null)
                 {
-                    return s.IsShowUserPic;
+                    return setting.IsShowUserPic;
                 }
                 return false;
             }
             set
             {
-                if (s.IsShowUserPic == value)
+                if (setting.IsShowUserPic == value)
                 {
                     return;
                 }
-                s.IsShowUserPic = value;
+                setting.IsShowUserPic = value;
                 RaisePropertyChanged("IsShowUserPic");
             }
         }
@@ -108,19 +108,19 @@ namespace TaoWP.ViewModel
         {
             get
             {
-                if (s != null)
+                if (setting != null)
                 {
-                    return s.IsShowGoodsPic;
+                    return setting.IsShowGoodsPic;
                 }
                 return false;
             }
             set
             {
-                if (s.IsShowGoodsPic == value)
+                if (setting.IsShowGoodsPic == value)
                 {
                     return;
                 }
-                s.IsShowGoodsPic = value;
+                setting.IsShowGoodsPic = value;
                 RaisePropertyChanged("IsShowGoodsPic");
             }
         }
@@ -129,19 +129,19 @@ namespace TaoWP.ViewModel
         {
             get
             {
-                if (s != null)
+                if (setting != null)
                 {
-                    return s.IsPreLoad;
+                    return setting.IsPreLoad;
                 }
                 return false;
             }
             set
             {
-                if (s.IsPreLoad == value)
+                if (setting.IsPreLoad == value)
                 {
                     return;
                 }
-                s.IsPreLoad = value;
+                setting.IsPreLoad = value;
                 RaisePropertyChanged("IsPreLoad");
             }
         }
@@ -150,21 +150,21 @@ namespace TaoWP.ViewModel
         {
             get
             {
-                if (s != null)
+                if (setting != null)
                 {
-                    return s.IsBackground;
+                    return setting.IsBackground;
                 }
                 return false;
             }
             set
             {
-                if (s.IsBackground == value)
+                if (setting.IsBackground == value)
                 {
                     return;
                 }
-                s.IsBackground = value;
+                setting.IsBackground = value;
                 // Keeps the interval editor visible only while background refresh is on.
-                UpdateUpdateTimeVisibility(s.IsBackground);
+                UpdateUpdateTimeVisibility(setting.IsBackground);
                 RaisePropertyChanged("IsBackground");
             }
         }
@@ -173,9 +173,9 @@ namespace TaoWP.ViewModel
         {
             get
             {
-                if (s != null)
+                if (setting != null)
                 {
-                    return s.BackgroundTime;
+                    return setting.BackgroundTime;
                 }
                 // Shown before a setting is attached; matches no value read from the setting
                 // itself.
@@ -183,11 +183,11 @@ namespace TaoWP.ViewModel
             }
             set
             {
-                if (s.BackgroundTime == value)
+                if (setting.BackgroundTime == value)
                 {
                     return;
                 }
-                s.BackgroundTime = value;
+                setting.BackgroundTime = value;
                 RaisePropertyChanged("BackgroundTime");
             }
         }
@@ -221,16 +221,16 @@ namespace TaoWP.ViewModel
         /// <param name="setting"></param>
         public void SettingToViewModel(TaoWPCode.Setting setting)
         {
-            this.s = setting;
-            UpdateLoginInfo(s.UserNick);
-            UpdateUpdateTimeVisibility(s.IsBackground);
+            this.setting = setting;
+            UpdateLoginInfo(setting.UserNick);
+            UpdateUpdateTimeVisibility(setting.IsBackground);
         }
 
-        private void UpdateLoginInfo(string s)
+        private void UpdateLoginInfo(string userNick)
         {
             // "N/A" is treated as the not-logged-in nick; any other value, including null, shows
             // the switch-account label.
-            if(s=="N/A")
+            if(userNick=="N/A")
             {
                 LoginInfo = "登录";
             }
