@@ -73,8 +73,6 @@ namespace TaskLocationAgent
         protected override void OnInvoke(ScheduledTask task)
         {
             AddLog("后台运行");
-            double ss = Setting.GetSetting().BackgroundTime;
-            TimeSpan ttt = new TimeSpan((int)ss, (int)((ss - (int)ss) * 60), 0);
             AddLog("时间检测通过,时差：" + (DateTime.Now - BackgroundTime.GetBackgroundTime().Time).ToString());
             // With a valid session key the tiles are updated directly. Otherwise the refresh is
             // asynchronous and the work continues in RefreshOauthCallBack.

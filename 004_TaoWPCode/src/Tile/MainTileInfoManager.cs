@@ -127,7 +127,6 @@ namespace TaoWPCode.Tile
             if (obj.GetType() == typeof(Trace))
             {
                 Trace trc = (Trace)obj;
-                List<TransitStepInfo> trl=trc.TraceList;
                 TraceTileInfo tti = new TraceTileInfo();
                 tti.SellerNick = args[0];
                 tti.Tid = trc.Tid.ToString();

@@ -68,7 +68,7 @@ namespace TaoWPCode.Tile
         /// </summary>
         public static bool UpdateTile(object obj, bool isBackground, string[] args)
         {
-            if (Setting.GetSetting().IsBackground == true)
+            if (Setting.GetSetting().IsBackground)
             {
                 if (ShellTiles.Count() == 1)
                 {
@@ -108,7 +108,7 @@ namespace TaoWPCode.Tile
                     {
                         if (CheckTrace(tti, (Trace)obj))
                         {
-                            MainTileInfo.UpdateTileInfo(tti, (Trace)obj, args);
+                            MainTileInfo.UpdateTileInfo(tti, obj, args);
                             MainTileInfo.CurrentTileInfo = tti;
                             return true;
                         }
@@ -118,7 +118,7 @@ namespace TaoWPCode.Tile
                         }
                     }
                 }
-                MainTileInfo.Add((Trace)obj, args);
+                MainTileInfo.Add(obj, args);
                 return true;
             }
             else return false;
